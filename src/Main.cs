@@ -478,7 +478,7 @@ namespace AfterHoursSP
             djMenu.MouseEdgeEnabled = true;
             menuPool.Add(djMenu);
 
-            directoryInfo = new DirectoryInfo(".\\scripts\\AfterHoursSP\\Audio");
+            directoryInfo = new DirectoryInfo("./scripts/AfterHoursSP/Audio");
             for (int i = 0; i < directoryInfo.GetFiles("*.mp3").Length; i++)
                 userMusic.Add(Path.GetFileNameWithoutExtension(directoryInfo.GetFiles("*.mp3")[i].FullName));
 

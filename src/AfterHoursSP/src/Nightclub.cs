@@ -24,10 +24,10 @@ namespace AfterHoursSP
                 playing = false;
             }
 
-            directoryInfo = new DirectoryInfo(".\\scripts\\AfterHoursSP\\Audio");
+            directoryInfo = new DirectoryInfo("./scripts/AfterHoursSP/Audio");
 
             SetDJStation(-1);
-            crowd = new StaticEmitter(new Vector3(-1596.004f, -3012.315f, -85.0061f), ".\\scripts\\AfterHoursSP\\Crowd.mp3");
+            crowd = new StaticEmitter(new Vector3(-1596.004f, -3012.315f, -85.0061f), "./scripts/AfterHoursSP/Crowd.mp3");
             crowd.Range = 2f;
             music = new StaticEmitter(new Vector3(-1596.004f, -3012.315f, -74.0061f), directoryInfo.GetFiles("*.mp3")[index].FullName);
             music.Range = 10f;
