@@ -885,6 +885,8 @@ namespace AfterHoursSP
             {
                 prop.Delete();
             }
+            entrancePeds.Clear();
+            entranceProps.Clear();
             entranceInit = false;
         }
 
@@ -1135,6 +1137,9 @@ namespace AfterHoursSP
             {
                 ped.Delete();
             }
+            nightclubCrowdPeds.Clear();
+            nightclubAmbientPeds.Clear();
+            nightclubGuards.Clear();
 
             nightclubPedsInit = false;
         }
