@@ -181,7 +181,7 @@ namespace GTA
         public void Delete()
         {
             exists = false;
-            ScriptRunner.Write("delete " + this);
+            ScriptRunner.Write("delete " + this + " at " + position);
         }
 
         public void MarkAsNoLongerNeeded()
