@@ -1,5 +1,4 @@
 // Stand-in for ScriptHookVDotNet's v2 API (GTA.Math): not the real one, only what the mod uses.
-using System;
 using System.Globalization;
 
 namespace GTA.Math

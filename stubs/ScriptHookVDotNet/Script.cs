@@ -117,8 +117,6 @@ namespace GTA
             lock (log) log.Clear();
         }
 
-        public IList<Script> Scripts => scripts.AsReadOnly();
-
         // The log lines of the last frame alone.
         public List<string> LastFrame { get; private set; } = new List<string>();
 
