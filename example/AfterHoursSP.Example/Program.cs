@@ -48,7 +48,7 @@ namespace AfterHoursSP.Example
             foreach (IGrouping<string, string> same in lines.GroupBy(l => l))
                 Console.WriteLine("  " + same.Key + (same.Count() > 1 ? "  (x" + same.Count() + ")" : ""));
             string menu = runner.LastFrame.LastOrDefault(l => l.StartsWith("menu "));
-            Console.WriteLine("  = player at " + Game.Player.Character.Position + ", money " + Game.Player.Money + (menu != null ? ", open " + menu : ""));
+            Console.WriteLine("  = player at " + Game.Player.Character.Position + ", heading " + Game.Player.Character.Heading.ToString("0.##", CultureInfo.InvariantCulture) + ", money " + Game.Player.Money + (menu != null ? ", open " + menu : ""));
         }
     }
 }
