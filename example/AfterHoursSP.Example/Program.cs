@@ -5,7 +5,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using System.Threading;
 using GTA;
 using GTA.Math;
 
@@ -27,15 +26,7 @@ namespace AfterHoursSP.Example
                 else if (words.Length == 2 && words[0] == "press" && Enum.TryParse(words[1], out Control control))
                     Print(line, runner.Frame(control), runner);
                 else if (words.Length == 2 && words[0] == "wait" && int.TryParse(words[1], out int ms))
-                {
-                    List<string> lines = new List<string>();
-                    for (int time = 0; time < ms; time += ScriptRunner.FrameTime)
-                    {
-                        lines.AddRange(runner.Frame());
-                        Thread.Sleep(ScriptRunner.FrameTime);
-                    }
-                    Print(line, lines, runner);
-                }
+                    Print(line, runner.Run(ms, true), runner);
                 else if (words.Length > 0)
                     Console.WriteLine("usage: go X Y Z | press CONTROL (a GTA.Control, e.g. Context) | wait MS");
             }

@@ -137,10 +137,15 @@ namespace GTA
             return LastFrame;
         }
 
-        public List<string> Run(int ms)
+        // Frames for ms of game time; paced, each frame also takes FrameTime ms of real time, as in the game.
+        public List<string> Run(int ms, bool paced = false)
         {
             List<string> lines = new List<string>();
-            for (int time = 0; time < ms; time += FrameTime) lines.AddRange(Frame());
+            for (int time = 0; time < ms; time += FrameTime)
+            {
+                lines.AddRange(Frame());
+                if (paced) Thread.Sleep(FrameTime);
+            }
             return lines;
         }
 
