@@ -1,7 +1,7 @@
 // Stand-in for the sound device behind NAudio.WinMM's WaveOutEvent, not NAudio.WinMM itself: this machine has
 // no sound device. It reads the samples on a background thread at the format's real-time pace, discards
-// them, and says on standard output when it starts and stops, with the peak level it read, and the peak of
-// each second it plays.
+// them, and says on standard output when it starts and stops, with the peak level of the float samples it
+// read (the mod's emitters give float samples), and the peak of each second it plays.
 using System;
 using System.Diagnostics;
 using System.Globalization;
@@ -55,8 +55,6 @@ namespace NAudio.Wave
             {
                 for (int i = 0; i + 4 <= read && format.Encoding == WaveFormatEncoding.IeeeFloat; i += 4)
                     secondPeak = Math.Max(secondPeak, Math.Abs(BitConverter.ToSingle(buffer, i)));
-                for (int i = 0; i + 2 <= read && format.Encoding == WaveFormatEncoding.Pcm && format.BitsPerSample == 16; i += 2)
-                    secondPeak = Math.Max(secondPeak, Math.Abs(BitConverter.ToInt16(buffer, i) / 32768f));
                 peak = Math.Max(peak, secondPeak);
                 if ((total + read) / format.AverageBytesPerSecond > total / format.AverageBytesPerSecond)
                 {
