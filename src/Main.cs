@@ -33,6 +33,7 @@ namespace AfterHoursSP
         bool nightclubPedsInit;
         int drunkCounter;
         Ped nightclubCashier, nightclubDJ, bar1, bar2, tony;
+        Model nightclubDJModel = "ig_sol";
         bool tonyGreet;
         Ped laz, wade, wadeGf, shitMan;
         Prop lazHorse;
@@ -753,6 +754,7 @@ namespace AfterHoursSP
                         break;
                 }
                 Utils.WaitUntilExist(nightclubDJ);
+                nightclubDJModel = nightclubDJ.Model;
                 Function.Call(Hash.SET_PED_PROP_INDEX, nightclubDJ, 0, 0, 0, 0);
                 Function.Call(Hash.SET_PED_PROP_INDEX, nightclubDJ, 1, 0, 0, 0);
                 nightclubDJ.BlockPermanentEvents = true;
@@ -974,7 +976,7 @@ namespace AfterHoursSP
         {
             if (nightclubPedsInit) return;
 
-            nightclubDJ = World.CreatePed("ig_sol", new Vector3(-1602.862f, -3012.739f, -78.606f), -81.6721f);
+            nightclubDJ = World.CreatePed(nightclubDJModel, new Vector3(-1602.862f, -3012.739f, -78.606f), -81.6721f);
             Utils.WaitUntilExist(nightclubDJ);
             Function.Call(Hash.SET_PED_PROP_INDEX, nightclubDJ, 0, 0, 0, 0);
             Function.Call(Hash.SET_PED_PROP_INDEX, nightclubDJ, 1, 0, 0, 0);
@@ -983,7 +985,7 @@ namespace AfterHoursSP
             nightclubDJ.IsInvincible = true;
             nightclubDJ.RelationshipGroup = Game.Player.Character.RelationshipGroup;
             Utils.TaskPlayAnim(nightclubDJ, "mini@strip_club@idles@dj@base", "base", 9, -1);
-            SetDJStation(2);
+            SetDJStation(currentDJ);
 
             nightclubCashier = World.CreatePed("s_f_y_clubbar_01", new Vector3(-1572.273f, -3013.267f, -75.5995f), -75f);
             Utils.WaitUntilExist(nightclubCashier);

@@ -189,6 +189,14 @@ namespace AfterHoursSP.Tests
                 Assert.Equal(1, Main.currentDJ);
 
                 Assert.Contains(club.Press(Control.FrontendCancel), l => l.StartsWith(Speech) && l.Contains("\"BYE_OWNER\""));
+
+                // The chosen DJ and mix stay when the player leaves and comes back.
+                club.Go(Main.exitPos);
+                club.Wait(6000);
+                log = club.Enter();
+                Assert.Empty(Club.Peds("ig_sol"));
+                Assert.Single(Club.Peds("ig_dix"));
+                Assert.Contains("native 0xACF57305B12AF907(\"SE_ba_dlc_int_01_main_area\", \"DLC_BATTLE_MIX1_CLUB_PRIV\")", log);
             }
         }
 
