@@ -79,6 +79,7 @@ namespace AfterHoursSP
         private void OnTick(object sender, EventArgs e)
         {
             menuPool.ProcessMenus();
+            StaticEmitter.Listener = Game.Player.Character.Position;
 
             if (playerInNightclub)
             {

@@ -1,4 +1,3 @@
-using GTA;
 using GTA.Math;
 using NAudio.Wave;
 using NLayer;
@@ -13,6 +12,10 @@ namespace AfterHoursSP
         private readonly WaveOutEvent output = new WaveOutEvent();
 
         public float Range { get; set; } = 1f;
+
+        // The player's position, copied on the script thread each frame: the sound device reads the samples on
+        // its own thread, where the game can't be asked.
+        public static Vector3 Listener;
 
         public StaticEmitter(Vector3 position, string file)
         {
@@ -49,7 +52,7 @@ namespace AfterHoursSP
                     read += emitter.file.ReadSamples(buffer, offset + read, count - read);
                 }
 
-                float distance = Game.Player.Character.Position.DistanceTo(emitter.position);
+                float distance = Listener.DistanceTo(emitter.position);
                 float volume = distance <= emitter.Range ? 1f : emitter.Range / distance;
                 for (int i = 0; i < read; i++) buffer[offset + i] *= volume;
                 return read;
