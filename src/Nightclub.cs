@@ -47,20 +47,20 @@ namespace AfterHoursSP
 
     public class NightclubLoopHelper : Script
     {
-        private const Hash IsNamedRendertargetRegistered = (Hash)8709077765568140980L;
-        private const Hash ReleaseNamedRendertarget = unchecked((Hash)(-1587800445777785388L));
-        private const Hash RegisterNamedRendertarget = (Hash)6330303121102888163L;
-        private const Hash LinkNamedRendertarget = unchecked((Hash)(-666358852716118227L));
-        private const Hash GetNamedRendertargetRenderId = (Hash)1901777666213403707L;
-        private const Hash SetTvChannelPlaylist = unchecked((Hash)(-597980930653421941L));
-        private const Hash SetTvAudioFrontend = (Hash)1242197853481080692L;
-        private const Hash SetTvVolume = (Hash)2991163607304019420L;
-        private const Hash SetTvChannel = unchecked((Hash)(-4995693598689310642L));
-        private const Hash SetTextRenderId = (Hash)6851435361686548753L;
-        private const Hash SetScriptGfxDrawOrder = (Hash)7042254994863937538L;
-        private const Hash SetScriptGfxDrawBehindPausemenu = unchecked((Hash)(-4163807871305827379L));
-        private const Hash DrawTvChannel = unchecked((Hash)(-154200669676986896L));
-        private const Hash GetDefaultScriptRendertargetRenderId = (Hash)5976444026706024118L;
+        private const Hash IsNamedRendertargetRegistered = (Hash)0x78DCDC15C9F116B4;
+        private const Hash ReleaseNamedRendertarget = (Hash)0xE9F6FFE837354DD4;
+        private const Hash RegisterNamedRendertarget = (Hash)0x57D9C12635E25CE3;
+        private const Hash LinkNamedRendertarget = (Hash)0xF6C09E276AEB3F2D;
+        private const Hash GetNamedRendertargetRenderId = (Hash)0x1A6478B61C6BDC3B;
+        private const Hash SetTvChannelPlaylist = (Hash)0xF7B38B8305F1FE8B;
+        private const Hash SetTvAudioFrontend = (Hash)0x113D2C5DC57E1774;
+        private const Hash SetTvVolume = (Hash)0x2982BF73F66E9DDC;
+        private const Hash SetTvChannel = (Hash)0xBAABBB23EB6E484E;
+        private const Hash SetTextRenderId = (Hash)0x5F15302936E07111;
+        private const Hash SetScriptGfxDrawOrder = (Hash)0x61BB1D9B3A95D802;
+        private const Hash SetScriptGfxDrawBehindPausemenu = (Hash)0xC6372ECD45D73BCD;
+        private const Hash DrawTvChannel = (Hash)0xFDDC2B4ED3C69DF0;
+        private const Hash GetDefaultScriptRendertargetRenderId = (Hash)0x52F0982D7FD156B6;
 
         static string screenThing = "PL_SOL_LED_FUNHOUSE";
         int screen;
