@@ -546,7 +546,7 @@ namespace AfterHoursSP
                         Utils.TaskPlayAnim(Game.Player.Character, "mini@sprunk", "plyr_buy_drink_pt3", 8, -1);
                         Wait(750);
                         beer.Detach();
-                        beer.ApplyForce(((Entity)Game.Player.Character).RightVector * -5f + ((Entity)Game.Player.Character).UpVector * 2f);
+                        beer.ApplyForce(Game.Player.Character.RightVector * -5f + Game.Player.Character.UpVector * 2f);
                         beer.MarkAsNoLongerNeeded();
                         drunkCounter += 5;
                         break;
@@ -566,7 +566,7 @@ namespace AfterHoursSP
                         Utils.TaskPlayAnim(Game.Player.Character, "mini@sprunk", "plyr_buy_drink_pt3", 8, -1);
                         Wait(750);
                         whiskey.Detach();
-                        whiskey.ApplyForce(((Entity)Game.Player.Character).RightVector * -5f + ((Entity)Game.Player.Character).UpVector * 2f);
+                        whiskey.ApplyForce(Game.Player.Character.RightVector * -5f + Game.Player.Character.UpVector * 2f);
                         whiskey.MarkAsNoLongerNeeded();
                         drunkCounter += 10;
                         break;
@@ -927,7 +927,7 @@ namespace AfterHoursSP
             CreateNightclubPeds();
             Game.Player.Character.FreezePosition = false;
             Utils.PlaceOnGround(Game.Player.Character, false);
-            Game.Player.Character.Task.GoTo(((Entity)Game.Player.Character).Position + ((Entity)Game.Player.Character).ForwardVector * 2f);
+            Game.Player.Character.Task.GoTo(Game.Player.Character.Position + Game.Player.Character.ForwardVector * 2f);
             Utils.PlayAmbientSpeech(nightclubCashier, "GREET_OTHER_PLAYER", true);
             playerInNightclub = true;
         }
@@ -947,7 +947,7 @@ namespace AfterHoursSP
             Wait(2500);
             Game.FadeScreenIn(500);
             Utils.PlaceOnGround(Game.Player.Character, false);
-            Game.Player.Character.Task.GoTo(((Entity)Game.Player.Character).Position + ((Entity)Game.Player.Character).ForwardVector * 2f);
+            Game.Player.Character.Task.GoTo(Game.Player.Character.Position + Game.Player.Character.ForwardVector * 2f);
             playerInNightclub = false;
         }
 
