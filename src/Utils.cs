@@ -36,7 +36,7 @@ namespace AfterHoursSP
         public static void TaskPlayAnim(Ped ped, string animDict, string animName, int flag, int duration)
         {
             Function.Call((Hash)0xD3BD40951412FEF6, animDict);
-            while (!Function.Call<bool>((Hash)0xD031A9162D01088C, animDict)) Script.Wait(0);
+            while (!Function.Call<bool>(Hash.HAS_ANIM_DICT_LOADED, animDict)) Script.Wait(0);
             Function.Call((Hash)0xEA47FE3719165B94, ped, animDict, animName, 8f, -8f, duration, flag, 0f, false, false, false);
         }
 
@@ -60,7 +60,7 @@ namespace AfterHoursSP
         public static void SetMovementClipset(Ped ped, string clipset)
         {
             Function.Call((Hash)0x6EA47DAE7FAD0EED, clipset);
-            while (!Function.Call<bool>((Hash)0xC4EA073D86FB29B0, clipset)) Script.Wait(0);
+            while (!Function.Call<bool>(Hash.HAS_ANIM_SET_LOADED, clipset)) Script.Wait(0);
             Function.Call((Hash)0xAF8A94EDE7712BEF, ped, clipset, 1f);
         }
 
