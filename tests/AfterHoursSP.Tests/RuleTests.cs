@@ -8,11 +8,11 @@ using AfterHoursSP;
 using GTA;
 using GTA.Math;
 using Xunit;
-using static AfterHoursSP.Tests.JobTests;
+using static AfterHoursSP.Tests.FeatureTests;
 
 namespace AfterHoursSP.Tests
 {
-    // The rules and branches the jobs rest on.
+    // The rules and branches those features rest on.
     public class RuleTests
     {
         private static List<string> Drink(Club club, Control move)

@@ -9,8 +9,8 @@ using Xunit;
 
 namespace AfterHoursSP.Tests
 {
-    // One test a job of ../shared/JOBS.md, through the mod's scripts as the runner starts them.
-    public class JobTests
+    // One test for each thing the mod does (README, What it does), through its scripts as the runner starts them.
+    public class FeatureTests
     {
         public const string Speech = "native 0x8E04FEDD28D42462(";
         public const string PlayAnim = "native 0xEA47FE3719165B94(";
